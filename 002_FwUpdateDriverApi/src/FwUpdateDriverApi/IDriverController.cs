@@ -8,4 +8,18 @@ namespace FwUpdateDriverApi
         /// <returns> Controller parameters </returns>
         ControllerParams getParams();
     }
+
+    /// <summary>
+    /// Base of the driver's controller interfaces
+    /// </summary>
+    public interface IDriverBase
+    {
+    }
+
+    /// <summary>
+    /// Controller parameters
+    /// </summary>
+    public class ControllerParams
+    {
+    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ThunderboltUwdProxy;
 
 namespace FwUpdateDriverApi
 {
@@ -16,6 +17,13 @@ namespace FwUpdateDriverApi
         /// Indicates whether the connectivity chip is Thunderbolt 3 compatible and not Thunderbolt 4
         bool Tbt3Compatible { get; }
     };
+
+    /// <summary>
+    /// Retimer route: the USB4 router and the retimer's index in the downstream chain
+    /// </summary>
+    public class RetimerRoute
+    {
+    }
 
     /// <summary>
     /// On board retimer API

@@ -66,10 +66,11 @@ namespace FwUpdateDriverApi
                 while (bytesRead != 0)
                 {
                     bytesRead = ms.Read(blob, 0, blob.Length);
-                    _nvmBlockWriter.WriteNvmDataBlock(offset: offset, data: blob);
+                    if (bytesRead == 0) break;
+                    _nvmBlockWriter.WriteNvmDataBlock(offset: offset, wrData: blob);
                     // The offset advances by the bytes actually read, so the next block lands
-                    // right after the data of this one; the final zero-byte read adds nothing and
-                    // ends the loop.
+                    // right after the data of this one; the final zero-byte read writes no block
+                    // and ends the loop.
                     checked { offset += (uint)bytesRead; }
                     _log.LogInfo($"64B were written successfully, current offset is {ms.Position}");
 

@@ -4,7 +4,7 @@ namespace ThunderboltUwdProxy
     /// Holds one value reported by the driver together with whether it was ever set, so unset
     /// fields print "Invalid" instead of a default.
     /// </summary>
-    class TbtApiField<T>
+    public class TbtApiField<T>
     {
         public T m_Value;
 

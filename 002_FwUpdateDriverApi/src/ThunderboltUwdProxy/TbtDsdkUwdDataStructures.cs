@@ -5,6 +5,16 @@ using FwUpdateDriverApi;
  
 namespace ThunderboltUwdProxy
 {
+    // Kinds and states that the data structures below carry; nothing here reads their members.
+    enum TopologyNodeType { }
+    enum SecurityLevel { }
+    enum EndPointState { }
+    enum InterDomainConnectionState { }
+    enum FirmwareUpdateState { }
+    enum FirmwareUpdateCompleteStatus { }
+    enum DriverEventType { }
+    enum DriverMultiApplicationEventId { }
+
     /// <summary>
     /// Version of the driver interface as a major and minor number.
     /// </summary>
@@ -184,7 +194,7 @@ namespace ThunderboltUwdProxy
     /// <summary>
     /// Firmware image version as separate major and minor numbers.
     /// </summary>
-    class NvmVersion
+    public class NvmVersion
     {
         public TbtApiField<uint> major = new TbtApiField<uint>();
         public TbtApiField<uint> minor = new TbtApiField<uint>();

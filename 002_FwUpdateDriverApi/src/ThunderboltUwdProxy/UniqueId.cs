@@ -34,8 +34,8 @@ namespace ThunderboltUwdProxy
                 int nNumOfBytes = m_uniqueId.Length - 1;
                 for (int i = 0; i < nNumOfBytes; i++)
                 {
-                    // Each byte but the last is padded to two hex digits and a colon follows every
-                    // fourth byte, so eight bytes print as "00112233:44556677".
+                    // Each byte is padded to two hex digits and a colon follows every fourth byte,
+                    // so eight bytes print as "00112233:44556677".
                     string strNum = m_uniqueId.ElementAt(i).ToString("X");
                     if (strNum.Length == 1)
                     {
@@ -48,8 +48,8 @@ namespace ThunderboltUwdProxy
                         strRes += ":";
                     }
                 }
-                // The last byte is not padded, so a final byte of 0x05 prints as "5".
-                strRes += m_uniqueId.ElementAt(nNumOfBytes).ToString("X");
+                // The last byte is padded too, so a final byte of 0x05 prints as "05".
+                strRes += m_uniqueId.ElementAt(nNumOfBytes).ToString("X2");
 
                 return strRes;
             }
