@@ -18,6 +18,7 @@ namespace FwUpdate.Tests
             Assert.True(route.Equals(new RouteString { Value = new byte[] { 0, 1, 3 } }));
             Assert.False(route.Equals(new RouteString { Value = new byte[] { 0, 1, 3, 0 } }));
             Assert.False(new RouteString().Equals(route));
+            Assert.False(route.Equals(new RouteString()));
             Assert.Equal("Invalid", new UniqueId().ToString());
             Assert.Equal("Invalid", new RouteString().ToString());
             Assert.Equal("Invalid", new TbtApiField<uint>().ToString());

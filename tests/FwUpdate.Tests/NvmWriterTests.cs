@@ -29,6 +29,14 @@ namespace FwUpdate.Tests
             }
         }
 
+        class FailingBlockWriter : INvmBlockWriter
+        {
+            public void WriteNvmDataBlock(uint offset, byte[] wrData)
+            {
+                throw new System.IO.IOException("NVM block write failed");
+            }
+        }
+
         [Fact]
         public void WritesPayloadAfterHeaderInContiguousBlocks()
         {
@@ -39,7 +47,7 @@ namespace FwUpdate.Tests
             new NvmWriter(writer, new ConsoleLogger()).WriteNvm(image);
 
             Assert.Equal(new uint[] { 0, 64, 128, 192, 256 }, writer.Blocks.Select(b => b.Item1));
-            Assert.Equal(payload, writer.Blocks.SelectMany(b => b.Item2).Take(300));
+            Assert.Equal(payload, writer.Blocks.SelectMany(b => b.Item2));
         }
 
         [Fact]
@@ -70,6 +78,16 @@ namespace FwUpdate.Tests
             var e = Assert.Throws<FuDrvApiException>(() => new NvmWriter(new HangingBlockWriter(), new ConsoleLogger(), 300).WriteNvm(image));
 
             Assert.Equal(ErrorCode.SDK_FW_UPDATE_TIMEOUT, e.ErrorCode);
+        }
+
+        [Fact]
+        public void PassesAFailedBlockWriteToTheCaller()
+        {
+            var image = new byte[] { 4, 0, 0, 0 }.Concat(new byte[100]).ToArray();
+
+            var e = Assert.Throws<System.IO.IOException>(() => new NvmWriter(new FailingBlockWriter(), new ConsoleLogger(), 5000).WriteNvm(image));
+
+            Assert.Equal("NVM block write failed", e.Message);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.ExceptionServices;
 
 namespace FwUpdateDriverApi
 {
@@ -11,6 +12,7 @@ namespace FwUpdateDriverApi
         private bool _imageWriteTimeoutOccured;
         private readonly System.Timers.Timer _imageWriteTimer;
         private uint _bytesWritten;
+        private volatile ExceptionDispatchInfo _writeError;
         private readonly ILogger _log;
         private readonly INvmBlockWriter _nvmBlockWriter;
 
@@ -33,7 +35,12 @@ namespace FwUpdateDriverApi
             var iImageSize = image.Length - iHeaderSize;
 
             //Start Writing
-            var thread = new System.Threading.Thread(()=>_WriteToNvm(image));
+            // A failed block write is kept and passed on to the caller once the thread ends.
+            var thread = new System.Threading.Thread(()=>
+            {
+                try { _WriteToNvm(image); }
+                catch (Exception e) { _writeError = ExceptionDispatchInfo.Capture(e); }
+            });
 
             try
             {
@@ -48,6 +55,7 @@ namespace FwUpdateDriverApi
                 thread.Abort();
                 throw;
             }
+            _writeError?.Throw();
         }
 
 
@@ -67,12 +75,13 @@ namespace FwUpdateDriverApi
                 {
                     bytesRead = ms.Read(blob, 0, blob.Length);
                     if (bytesRead == 0) break;
+                    if (bytesRead < blob.Length) Array.Resize(ref blob, bytesRead);
                     _nvmBlockWriter.WriteNvmDataBlock(offset: offset, wrData: blob);
                     // The offset advances by the bytes actually read, so the next block lands
-                    // right after the data of this one; the final zero-byte read writes no block
-                    // and ends the loop.
+                    // right after the data of this one; a short last block holds only the bytes read,
+                    // and the final zero-byte read writes no block and ends the loop.
                     checked { offset += (uint)bytesRead; }
-                    _log.LogInfo($"64B were written successfully, current offset is {ms.Position}");
+                    _log.LogInfo($"{bytesRead}B were written successfully, current offset is {ms.Position}");
 
                     lock (_mLock)
                     {
@@ -92,7 +101,7 @@ namespace FwUpdateDriverApi
 
             while (true)
             {
-                if (_imageWriteTimeoutOccured)
+                if (_imageWriteTimeoutOccured || _writeError != null)
                     break;
                 uint iProgress;
                 lock (_mLock)

@@ -52,8 +52,9 @@ namespace ThunderboltUwdProxy
 
         public bool Equals(RouteString other)
         {
-            // An unset route never equals anything, even another unset route.
-            if (!Valid)
+            // An unset route never equals anything, nor is anything equal to it, even another
+            // unset route.
+            if (!Valid || !other.Valid)
                 return false;
 
             // Routes of different length differ; equal length is then compared byte by byte.
