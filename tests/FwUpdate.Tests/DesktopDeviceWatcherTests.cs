@@ -48,7 +48,7 @@ namespace FwUpdate.Tests
             Assert.Equal((CM_NOTIFY_ACTION_DEVICECUSTOMEVENT, eventGuid, 1, "01-02-03"),
                 (handle.action, handle.eventGuid, handle.NameOffset, BitConverter.ToString(handle.data)));
             var instance = (CmNotifyEventDataDeviceInstance)events[2];
-            Assert.Equal((CM_NOTIFY_ACTION_DEVICEINSTANCESTARTED, id), (instance.action, instance.instnaceId));
+            Assert.Equal((CM_NOTIFY_ACTION_DEVICEINSTANCESTARTED, id), (instance.action, instance.instanceId));
         }
 
         [Fact]

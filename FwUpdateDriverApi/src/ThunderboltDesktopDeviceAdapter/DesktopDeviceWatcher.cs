@@ -134,7 +134,7 @@ namespace ThunderboltDesktopDeviceAdapter
             }
             else
                 watcher.DeviceInstanceEventHandler?.Invoke(watcher, new CmNotifyEventDataDeviceInstance
-                    { action = action, instnaceId = Marshal.PtrToStringUni(eventData + 8) });
+                    { action = action, instanceId = Marshal.PtrToStringUni(eventData + 8) });
             return 0;
         }
     }
@@ -244,6 +244,6 @@ namespace ThunderboltDesktopDeviceAdapter
     class CmNotifyEventDataDeviceInstance : EventArgs
     {
         public CM_NOTIFY_ACTION action;
-        public String instnaceId;
+        public String instanceId;
     }
 }
