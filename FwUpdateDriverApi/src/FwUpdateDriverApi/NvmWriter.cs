@@ -108,7 +108,7 @@ namespace FwUpdateDriverApi
                 {
                     // The ratio is computed in double before scaling, so integer division doesn't
                     // round every partial value down to zero; 48 of 64 bytes gives 75.
-                    iProgress = checked((uint)(((double)_bytesWritten) / ((double)imageSize) * 100));
+                    iProgress = checked((uint)((double)_bytesWritten / imageSize * 100));
                     _log.LogInfo($"Bytes written {_bytesWritten} out of {imageSize}");
                     // Tracking ends once the writer's running count reaches the payload size.
                     if (_bytesWritten >= imageSize)

@@ -21,7 +21,7 @@ namespace ThunderboltUwdAdminProxy
             // Device" appended.
             m_controlDeviceAdapter = factory.CreateAdapter(symbolicLink, mainAdapter.GetDeviceName() + " Control Device", mainAdapter.GetDeviceLocation());
             // The handler is kept in a field so the same delegate can be detached in Dispose.
-            m_mainDeviceRemoved = (object sender, EventArgs e) => { OnMainDeviceRemoved(sender, e); };
+            m_mainDeviceRemoved = OnMainDeviceRemoved;
             m_mainAdapter.DeviceRemoved += m_mainDeviceRemoved;
         }
 

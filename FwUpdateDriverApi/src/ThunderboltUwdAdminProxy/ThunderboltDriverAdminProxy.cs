@@ -57,9 +57,7 @@ namespace ThunderboltUwdAdminProxy
             }
             else
             {
-                string linkName = driverApi.GetControlDeviceSymbolicLink();
-                string name = "\\\\.\\" + linkName;
-                return name;
+                return "\\\\.\\" + driverApi.GetControlDeviceSymbolicLink();
             }
         }
     }
